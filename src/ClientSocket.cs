@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Net.Sockets;
+using System.Net;
+using System.Threading;
+
+namespace i4ClientCore
+{
+    /// <summary>
+    /// Per-connection receive state that is reused across reads. The string builder accumulates
+    /// partial data until a CRLF line terminator arrives.
+    /// </summary>
+    public class ReceiveStringStateObject
+    {
+        public const int BufferSize = 1024;
+        public byte[] buffer = new byte[BufferSize];
+        public StringBuilder sb = new StringBuilder();
+        public ClientSocket workSocket;
+        public Server.ListenerState listenerState;
+    }
+
+
+    public class ClientSocket
+    {
+
+        private IPEndPoint IPEndPoint;
+        private Socket handler;
+        private Encoding clientEncoding;
+
+        private CommandParser executor;
+        private DateTime lastAction = DateTime.Now;
+        private bool reportErrors = true;
+
+        /// <summary>
+        /// Creates a socket wrapper with no underlying handler, so Handle returns -1 and sends and
+        /// receives do nothing.
+        /// </summary>
+        public ClientSocket(IPEndPoint ipEndPoint, Encoding clientEncoding)
+        {
+            IPEndPoint = ipEndPoint;
+            executor = new CommandParser(this);
+            this.clientEncoding = clientEncoding;
+        }
+
+        public ClientSocket(Socket _handler, Encoding clientEncoding)
+        {
+            handler = _handler;
+            // The remote end point is cast from the accepted socket, so the address and port
+            // reflect the peer, not the local side.
+            IPEndPoint = (IPEndPoint)_handler.RemoteEndPoint;
+            executor = new CommandParser(this);
+            this.clientEncoding = clientEncoding;
+        }
+
+        
+
+
+        public IPAddress IPAddress
+        {
+            get
+            {
+                if (IPEndPoint != null)
+                    return IPEndPoint.Address;
+                return null;
+            }
+        }
+        public int Port
+        {
+            get
+            {
+                if (IPEndPoint != null)
+                    return IPEndPoint.Port;
+                return 0;
+            }
+        }
+        public string Hostname
+        {
+            get
+            {
+                if (IPEndPoint != null)
+                    return IPEndPoint.Address.ToString();
+                return null;
+            }
+        }
+
+        public int Handle
+        {
+            get
+            {
+                if (handler != null)
+                    return handler.Handle.ToInt32();
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// This property throws if the instance was built without a socket, because the handler is
+        /// not null-checked here.
+        /// </summary>
+        public bool Connected
+        {
+            get
+            {
+                return handler.Connected;
+            }
+        }
+
+        public DateTime LastAction
+        {
+            get
+            {
+                return lastAction;
+            }
+            set
+            {
+                lastAction = value;
+            }
+        }
+
+        public bool ReportErrors
+        {
+            get
+            {
+                return reportErrors;
+            }
+            set
+            {
+                reportErrors = value;
+            }
+        }
+
+        public void Close()
+        {
+            if ((handler != null) && (handler.Connected))
+            {
+                handler.Shutdown(SocketShutdown.Both);
+                handler.Close();
+            }
+        }
+
+        /// <summary>
+        /// Waits the given number of milliseconds before shutting down, which gives pending
+        /// asynchronous sends a chance to go out.
+        /// </summary>
+        public void Close(int timeout)
+        {
+            if ((handler != null) && (handler.Connected))
+            {
+                Thread.Sleep(timeout);
+                handler.Shutdown(SocketShutdown.Both);
+                handler.Close();
+            }
+        }
+
+
+
+        public void SendOK()
+        {
+            SendString("OK");
+        }
+
+        /// <summary>
+        /// The error reply is sent as three writes: "ER", a three-digit length and then the text.
+        /// For example, "bad" gives "ER", "003", "bad". The length is taken from the trimmed text,
+        /// but the untrimmed text is sent. When ReportErrors is false, the peer receives "OK"
+        /// instead.
+        /// </summary>
+        public void SendError(string errorText)
+        {
+            if (reportErrors)
+            {
+                // The "000" format pads only up to three digits; a length of 1000 or more produces
+                // four digits.
+                string sLen = errorText.Trim().Length.ToString("000");
+                SendString("ER");
+                SendString(sLen);
+                SendString(errorText);
+            }
+            else
+            {
+                SendOK();
+            }
+        }
+
+
+        /// <summary>
+        /// The send is asynchronous and is silently skipped when there is no connected socket.
+        /// Separate calls are not framed, so the peer sees them as one byte stream.
+        /// </summary>
+        public void SendString(string data) 
+        {
+            if ((handler != null) && (handler.Connected))
+            {
+                byte[] byteData = clientEncoding.GetBytes(data);
+
+                handler.BeginSend(byteData, 0, byteData.Length, 0,
+                    new AsyncCallback(SendStringCallback), handler);
+            }
+        }
+
+        /// <summary>
+        /// Completes the asynchronous send. Any exception is swallowed so that a socket closed
+        /// mid-send cannot crash the callback thread.
+        /// </summary>
+        private static void SendStringCallback(IAsyncResult ar)
+        {
+            try
+            {
+                Socket handler = (Socket)ar.AsyncState;
+                if ((handler != null) && (handler.Connected))
+                {
+                    int bytesSent = handler.EndSend(ar);
+                }
+            }
+            catch (Exception) { }
+        }
+
+        public void ReceiveString(ReceiveStringStateObject state)
+        {
+            if ((handler != null) && (handler.Connected))
+            {
+                if (state.workSocket == null)
+                    state.workSocket = this;
+                handler.BeginReceive(state.buffer, 0, ReceiveStringStateObject.BufferSize, 0,
+                    new AsyncCallback(ReceiveStringCallback), state);
+            }     
+        }
+
+        /// <summary>
+        /// Appends each chunk and executes at most one command per CRLF. Any text after the first
+        /// CRLF in the same read is discarded when the builder is cleared.
+        /// </summary>
+        public static void ReceiveStringCallback(IAsyncResult ar)
+        {
+            String content = String.Empty;
+            ReceiveStringStateObject state = (ReceiveStringStateObject)ar.AsyncState;
+            ClientSocket handler = state.workSocket;
+
+            if ((handler != null) && (handler.Connected))
+            {
+
+                int bytesRead = handler.handler.EndReceive(ar);
+
+                // A zero-byte read means the peer closed the connection, so the socket is removed
+                // from the server's list and no further receive is posted.
+                if (bytesRead > 0)
+                {
+                    // There might be more data, so store the data received so far.
+                    state.sb.Append(state.workSocket.clientEncoding.GetString(
+                        state.buffer, 0, bytesRead));
+
+                    // Check for end-of-line
+                    content = state.sb.ToString();
+                    if (content.IndexOf("\r\n") > -1)
+                    {
+                        content = content.Remove(content.IndexOf("\r\n"));
+
+                        handler.executor.ExecuteCommand(content);
+
+                        // The builder must be cleared before the next receive is posted, or the
+                        // same command would be executed again.
+                        state.sb.Length = 0;
+                        handler.ReceiveString(state);
+                    }
+                    else
+                    {
+                        // Get the rest of the data.
+                        handler.ReceiveString(state);
+                    }
+                    
+                }
+                else
+                {
+                    // Nichts mehr kommt
+                    state.listenerState.Server.ClientSockets.Remove(handler);
+                }
+            }
+        }
+
+        #region CommandReceived event
+
+        public event CommandReceivedHandler CommandReceived;   //Event publisher
+
+        protected virtual void OnCommandReceived(CommandEventArgs e)
+        {
+            if (CommandReceived != null)
+                CommandReceived(this, e);
+        }
+
+        /// <summary>
+        /// For None, NotSupported and Echo, the echo message is returned to the peer as an error.
+        /// The event is raised afterward, and LastAction is updated only after handlers run.
+        /// </summary>
+        public void RaiseCommandReceivedEvent(CommandEventArgs e)
+        {
+        	switch (e.CommandType)
+	        {
+                case CommandType.None:
+                    SendError(((EchoCommandEventArgs)e).EchoMessage);
+                    break;
+                case CommandType.NotSupported:
+                    SendError(((EchoCommandEventArgs)e).EchoMessage);
+                    break;
+
+                case CommandType.Echo:
+                    SendError(((EchoCommandEventArgs)e).EchoMessage);
+                    break;
+
+            }
+
+            OnCommandReceived(e);
+            LastAction = DateTime.Now;
+        }
+
+        #endregion
+        
+    }
+}
