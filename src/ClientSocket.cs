@@ -31,6 +31,7 @@ namespace i4ClientCore
         private CommandParser executor;
         private DateTime lastAction = DateTime.Now;
         private bool reportErrors = true;
+        private readonly object closeLock = new object();
 
         /// <summary>
         /// Creates a socket wrapper with no underlying handler, so Handle returns -1 and sends and
@@ -132,24 +133,30 @@ namespace i4ClientCore
 
         public void Close()
         {
-            if ((handler != null) && (handler.Connected))
+            lock (closeLock)
             {
-                handler.Shutdown(SocketShutdown.Both);
-                handler.Close();
+                if ((handler != null) && (handler.Connected))
+                {
+                    handler.Shutdown(SocketShutdown.Both);
+                    handler.Close();
+                }
             }
         }
 
         /// <summary>
         /// Waits the given number of milliseconds before shutting down, which gives pending
-        /// asynchronous sends a chance to go out.
+        /// asynchronous sends a chance to go out. A Close from another thread waits for it.
         /// </summary>
         public void Close(int timeout)
         {
-            if ((handler != null) && (handler.Connected))
+            lock (closeLock)
             {
-                Thread.Sleep(timeout);
-                handler.Shutdown(SocketShutdown.Both);
-                handler.Close();
+                if ((handler != null) && (handler.Connected))
+                {
+                    Thread.Sleep(timeout);
+                    handler.Shutdown(SocketShutdown.Both);
+                    handler.Close();
+                }
             }
         }
 
@@ -240,10 +247,20 @@ namespace i4ClientCore
             if ((handler != null) && (handler.Connected))
             {
 
-                int bytesRead = handler.handler.EndReceive(ar);
+                int bytesRead = 0;
+                try
+                {
+                    bytesRead = handler.handler.EndReceive(ar);
+                }
+                catch (Exception)
+                {
+                    // A receive cut off by Close or by a reset reads as a disconnect, so that it
+                    // cannot crash the callback thread.
+                }
 
                 // A zero-byte read means the peer closed the connection, so the socket is removed
-                // from the server's list and no further receive is posted.
+                // from the server's list and closed, pending sends having 100 ms to go out, and no
+                // further receive is posted.
                 if (bytesRead > 0)
                 {
                     // There might be more data, so store the data received so far.
@@ -274,6 +291,7 @@ namespace i4ClientCore
                 {
                     // Nichts mehr kommt
                     state.listenerState.Server.ClientSockets.Remove(handler);
+                    handler.Close(100);
                 }
             }
         }
