@@ -179,14 +179,28 @@ namespace i4ClientCore
         }
 
         /// <summary>
-        /// Save and Close is the form's AcceptButton, so pressing Enter also lands here.
+        /// Saves the settings. Derived forms override it; the base form has nothing to save.
+        /// </summary>
+        protected virtual void SaveSettings()
+        {
+        }
+
+        /// <summary>
+        /// Save and Close is the form's AcceptButton, so pressing Enter also lands here. It saves
+        /// only when a value has changed.
         /// </summary>
         private void buttonOK_Click(object sender, EventArgs e)
         {
+            if (IsDirty)
+                SaveSettings();
+            DialogResult = DialogResult.OK;
+            Close();
         }
 
         private void buttonApply_Click(object sender, EventArgs e)
         {
+            SaveSettings();
+            IsDirty = false;
         }
 
         #endregion
