@@ -79,7 +79,8 @@ namespace i4ClientCore
             }
             catch (Exception ex)
             {
-                listener.Close();
+                if (listener != null)
+                    listener.Close();
                 OnExceptionThrown(new ExceptionThrownEventArgs(ex, ExceptionType.Critical));
             }
         }
