@@ -212,9 +212,14 @@ namespace i4ClientCore
                 {
                     MessageProvider.ShowErrorMessage("Failed to register user. Error:" + ex.Message);
                 }
+                this.DialogResult = DialogResult.OK;
+                this.Close();
             }
-            this.DialogResult = DialogResult.OK;
-            this.Close();
+            else
+            {
+                // Keeps the dialog open, which the button's own DialogResult would close.
+                this.DialogResult = DialogResult.None;
+            }
         }
 
         private void buttonClose_Click(object sender, EventArgs e)

@@ -169,8 +169,8 @@ namespace i4ClientCore
 
         /// <summary>
         /// The error reply is sent as three writes: "ER", a three-digit length and then the text.
-        /// For example, "bad" gives "ER", "003", "bad". The length is taken from the trimmed text,
-        /// but the untrimmed text is sent. When ReportErrors is false, the peer receives "OK"
+        /// For example, "bad" gives "ER", "003", "bad". The text is trimmed, and the length is
+        /// taken from the text that is sent. When ReportErrors is false, the peer receives "OK"
         /// instead.
         /// </summary>
         public void SendError(string errorText)
@@ -182,7 +182,7 @@ namespace i4ClientCore
                 string sLen = errorText.Trim().Length.ToString("000");
                 SendString("ER");
                 SendString(sLen);
-                SendString(errorText);
+                SendString(errorText.Trim());
             }
             else
             {
@@ -235,8 +235,8 @@ namespace i4ClientCore
         }
 
         /// <summary>
-        /// Appends each chunk and executes at most one command per CRLF. Any text after the first
-        /// CRLF in the same read is discarded when the builder is cleared.
+        /// Appends each chunk and executes one command per CRLF, in order. Text after the last
+        /// CRLF stays in the builder until the rest of its line arrives.
         /// </summary>
         public static void ReceiveStringCallback(IAsyncResult ar)
         {
@@ -269,22 +269,17 @@ namespace i4ClientCore
 
                     // Check for end-of-line
                     content = state.sb.ToString();
-                    if (content.IndexOf("\r\n") > -1)
+                    while (content.IndexOf("\r\n") > -1)
                     {
-                        content = content.Remove(content.IndexOf("\r\n"));
+                        handler.executor.ExecuteCommand(content.Remove(content.IndexOf("\r\n")));
 
-                        handler.executor.ExecuteCommand(content);
-
-                        // The builder must be cleared before the next receive is posted, or the
-                        // same command would be executed again.
-                        state.sb.Length = 0;
-                        handler.ReceiveString(state);
+                        // The executed line must be removed before the next receive is posted, or
+                        // the same command would be executed again.
+                        state.sb.Remove(0, content.IndexOf("\r\n") + 2);
+                        content = state.sb.ToString();
                     }
-                    else
-                    {
-                        // Get the rest of the data.
-                        handler.ReceiveString(state);
-                    }
+                    // Get the rest of the data.
+                    handler.ReceiveString(state);
                     
                 }
                 else

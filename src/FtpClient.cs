@@ -67,6 +67,7 @@ namespace i4ClientCore
         #region Declarations
 
         private Socket _socket;
+        private string _unread = string.Empty;
         private bool _loggedIn;
         private InstanceSettings Settings;
 
@@ -207,6 +208,9 @@ namespace i4ClientCore
             if (_loggedIn)
                 return;
             var settings = Settings;
+            // A control connection left by a failed login is closed before a new one is made.
+            Close();
+            _unread = string.Empty;
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             _socket.ReceiveTimeout = settings.Timeout;
             _socket.SendTimeout = settings.Timeout;
@@ -268,19 +272,20 @@ namespace i4ClientCore
         /// <summary>
         /// Reads until the buffer contains a line of three digits, a space and CRLF, which ends
         /// single-line and multi-line replies. The status is taken from the first three characters
-        /// of the last nonempty line. If the connection closes early, parsing may fail.
+        /// of that line. Text read after it, such as a 226 that came with a 150, is kept for the
+        /// next reply. If the connection closes early, parsing may fail.
         /// </summary>
         private ReceiveResponseResult ReceiveResponse()
         {
             var settings = Settings;
             byte[] buffer = new byte[settings.BufferSize];
-            string message = string.Empty;
+            string message = _unread;
             int retCode;
-            // The multiline option lets ^ and $ match at every line, so a final "226 ..." line
-            // ends the loop even after continuation lines.
-            var endOfResponseRegex = "^\\d{3} .*" + settings.RemoteNewLine + "$";
-            bool endOfResponse;
-            do
+            // The multiline option lets ^ match at every line, so a final "226 ..." line ends the
+            // loop even after continuation lines.
+            var endOfResponseRegex = "^\\d{3} .*" + settings.RemoteNewLine;
+            bool endOfResponse = Regex.IsMatch(message, endOfResponseRegex, RegexOptions.Multiline);
+            while (!endOfResponse)
             {
                 retCode = _socket.Receive(buffer);
                 if (retCode > 0)
@@ -292,7 +297,11 @@ namespace i4ClientCore
                 {
                     endOfResponse = true;
                 }
-            } while (!endOfResponse);
+            }
+            var endOfFirstResponse = Regex.Match(message, endOfResponseRegex, RegexOptions.Multiline);
+            var length = endOfFirstResponse.Success ? endOfFirstResponse.Index + endOfFirstResponse.Length : message.Length;
+            _unread = message.Substring(length);
+            message = message.Substring(0, length);
             var result = new ReceiveResponseResult();
             result.Message = message;
             var lines = message.Split(new[] { settings.RemoteNewLine }, StringSplitOptions.RemoveEmptyEntries);

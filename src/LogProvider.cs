@@ -87,7 +87,7 @@ namespace i4ClientCore
             }
             catch (Exception)
             {
-                this.DeleteFile();
+                // The file is left as it is: trying again at once would fail the same way.
             }
         }
 
@@ -99,7 +99,7 @@ namespace i4ClientCore
             }
             catch (Exception)
             {
-                this.Flush();
+                // The file is left as it is: trying again at once would fail the same way.
             }
         }
 
@@ -116,7 +116,7 @@ namespace i4ClientCore
             }
             catch (Exception)
             {
-                this.Push(_record);
+                // The record is dropped: trying again at once would fail the same way.
             }
         }
 
@@ -133,7 +133,7 @@ namespace i4ClientCore
             }
             catch (Exception)
             {
-                this.PushWithoutDateTime(_record);
+                // The record is dropped: trying again at once would fail the same way.
             }
         }
 
@@ -147,7 +147,7 @@ namespace i4ClientCore
             }
             catch (Exception)
             {
-                this.PushBlank();
+                // The line is dropped: trying again at once would fail the same way.
             }
         }
 

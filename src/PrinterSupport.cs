@@ -25,6 +25,7 @@ public abstract class PrinterSupport
                 // Start returns at once without waiting, so the .psf file may not exist yet when
                 // this method returns.
                 saveSettings.Start();
+                saveSettings.Dispose();
             }
         }
         catch (Exception ex1)
@@ -55,6 +56,7 @@ public abstract class PrinterSupport
                 // For example, path "C:\Temp" and name "A" give C:\Temp\A.psf.
                 saveSettings.StartInfo.Arguments = "PRINTUI.DLL,PrintUIEntry /Ss /n \"" + printerDevice + "\" /a \"" + path + settingName + ".psf\"";
                 saveSettings.Start();
+                saveSettings.Dispose();
             }
         }
         catch (Exception ex1)
@@ -95,6 +97,7 @@ public abstract class PrinterSupport
                     catch
                     {
                     }
+                    restoreSettings.Dispose();
                 }
                 else
                 {
@@ -133,6 +136,7 @@ public abstract class PrinterSupport
                     // Unlike the overload without a path, this one does not wait for printui to
                     // finish.
                     restoreSettings.Start();
+                    restoreSettings.Dispose();
                 }
                 else
                 {

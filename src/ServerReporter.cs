@@ -114,10 +114,11 @@ public class ServerReporter
             }
             catch
             {
+                s.Close();
                 _retriesDone++;
-                // The limit is checked only here, after a failed connect. For example, retries 3
-                // allows three connect attempts before ReportingDone(false). Retries 0 or 1 ends
-                // on the first failure.
+                // The limit is checked after a failed connect and after a failed receive. For
+                // example, retries 3 allows three failed attempts before ReportingDone(false).
+                // Retries 0 or 1 ends on the first failure.
                 if (_retriesDone >= _retries)
                 {
                     Stop();
@@ -142,18 +143,10 @@ public class ServerReporter
             }
             catch (Exception)
             {
-                // A receive error or an empty reply reconnects and resends while not stopped. It
-                // increments _retriesDone without checking it against _retries.
-                if (!_stopped)
-                {
-                    _retriesDone++;
-                    s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    s.BeginConnect(_host, _port, new AsyncCallback(ConnectCallback), s);
-                }
-                return;
+                // A receive error is taken as an empty reply below.
             }
             // Zero bytes means the server closed without replying, which counts as a failed
-            // attempt.
+            // attempt. It reconnects and resends while not stopped and retries are left.
             if (bytes > 0)
             {
                 Stop();
@@ -168,11 +161,21 @@ public class ServerReporter
             }
             else
             {
+                s.Close();
                 if (!_stopped)
                 {
                     _retriesDone++;
-                    s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    s.BeginConnect(_host, _port, new AsyncCallback(ConnectCallback), s);
+                    if (_retriesDone >= _retries)
+                    {
+                        Stop();
+                        if (ReportingDone != null)
+                            ReportingDone(this, new ReportingDoneEventArgs(false, string.Empty));
+                    }
+                    else
+                    {
+                        s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                        s.BeginConnect(_host, _port, new AsyncCallback(ConnectCallback), s);
+                    }
                 }
             }
         }

@@ -45,5 +45,18 @@ namespace i4ClientCore.Tests
             log.PushWithoutDateTime("fresh");
             Assert.Equal(new[] { "fresh" }, log.GetAllStrings());
         }
+
+        [Fact]
+        public void LogInMissingFolderIsSkippedWithoutFailing()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "log.txt");
+            LogProvider log = new LogProvider(missing, true);
+            log.Push("first");
+            log.PushWithoutDateTime("second");
+            log.PushBlank();
+            log.Flush();
+            log.DeleteFile();
+            Assert.Null(log.GetAllStrings());
+        }
     }
 }

@@ -48,6 +48,37 @@ namespace i4ClientCore.Tests
         }
 
         [Fact]
+        public void HostClosingWithoutAnswerReportsFailureAfterRetries()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int connections = 0;
+            Thread host = new Thread(() =>
+            {
+                // The first connection is closed, the second one reset, both unanswered.
+                try
+                {
+                    for (; connections < 5; connections++)
+                        using (TcpClient client = listener.AcceptTcpClient())
+                        {
+                            client.GetStream().Read(new byte[5], 0, 5);
+                            if (connections > 0)
+                                client.Client.LingerState = new LingerOption(true, 0);
+                        }
+                }
+                catch (SocketException) { }
+            });
+            host.IsBackground = true;
+            host.Start();
+
+            ServerReporter.ReportingDoneEventArgs done = Report(((IPEndPoint)listener.LocalEndpoint).Port, 2);
+            listener.Stop();
+
+            Assert.False(done.Result);
+            Assert.Equal(2, connections);
+        }
+
+        [Fact]
         public void ClosedPortReportsFailure()
         {
             Assert.False(Report(ServerTests.FreePort(), 2).Result);

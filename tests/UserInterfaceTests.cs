@@ -53,7 +53,10 @@ namespace i4ClientCore.Tests
             Assert.Equal(MessageBoxIcon.Error, item.MessageIcon);
         }
 
-        private string AddUser(string password)
+        /// <summary>
+        /// Fills in the dialog and presses Add IP; the dialog closes with OK or stays open.
+        /// </summary>
+        private string AddUser(string password, DialogResult result)
         {
             string usersFile = Path.Combine(folder, "users.xml");
             using (AddIPDialog dialog = new AddIPDialog())
@@ -66,6 +69,8 @@ namespace i4ClientCore.Tests
                 dialog.Controls.Find("textBoxPassword", true)[0].Text = password;
                 dialog.Controls.Find("textBoxIFSHome", true)[0].Text = "/home/My Docs";
                 ((Button)dialog.Controls.Find("buttonAddIP", true)[0]).PerformClick();
+                Assert.Equal(result, dialog.DialogResult);
+                Assert.Equal(result == DialogResult.None, dialog.Visible);
             }
             return usersFile;
         }
@@ -73,7 +78,7 @@ namespace i4ClientCore.Tests
         [Fact]
         public void AddIPWritesUserToUsersXml()
         {
-            List<User> users = UsersXmlSerializer.DeserializeUsers(AddUser("secret"));
+            List<User> users = UsersXmlSerializer.DeserializeUsers(AddUser("secret", DialogResult.OK));
 
             User user = Assert.Single(users);
             Assert.Equal("127.0.0.1", user.IPAddress);
@@ -83,10 +88,10 @@ namespace i4ClientCore.Tests
         }
 
         [Fact]
-        public void AddIPWithoutPasswordReportsErrorAndAddsNoUser()
+        public void AddIPWithoutPasswordReportsErrorAndStaysOpen()
         {
             string usersFile = null;
-            List<MessageItem> messages = CaptureMessages(() => usersFile = AddUser(string.Empty));
+            List<MessageItem> messages = CaptureMessages(() => usersFile = AddUser(string.Empty, DialogResult.None));
 
             Assert.Empty(UsersXmlSerializer.DeserializeUsers(usersFile));
             Assert.Equal("Registering user failure", Assert.Single(messages).Caption);
