@@ -55,18 +55,15 @@ namespace i4ClientCore.Tests
             int connections = 0;
             Thread host = new Thread(() =>
             {
-                // The first connection is closed, the second one reset, both unanswered.
-                try
-                {
-                    for (; connections < 5; connections++)
-                        using (TcpClient client = listener.AcceptTcpClient())
-                        {
-                            client.GetStream().Read(new byte[5], 0, 5);
-                            if (connections > 0)
-                                client.Client.LingerState = new LingerOption(true, 0);
-                        }
-                }
-                catch (SocketException) { }
+                // The first connection is closed, the second one reset, both unanswered; a third
+                // would wait unanswered.
+                while (connections < 2)
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        client.GetStream().Read(new byte[5], 0, 5);
+                        if (++connections > 1)
+                            client.Client.LingerState = new LingerOption(true, 0);
+                    }
             });
             host.IsBackground = true;
             host.Start();
