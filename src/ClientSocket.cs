@@ -24,7 +24,7 @@ namespace i4ClientCore
     public class ClientSocket
     {
 
-        private IPEndPoint IPEndPoint;
+        private IPEndPoint ipEndPoint;
         private Socket handler;
         private Encoding clientEncoding;
 
@@ -39,17 +39,17 @@ namespace i4ClientCore
         /// </summary>
         public ClientSocket(IPEndPoint ipEndPoint, Encoding clientEncoding)
         {
-            IPEndPoint = ipEndPoint;
+            this.ipEndPoint = ipEndPoint;
             executor = new CommandParser(this);
             this.clientEncoding = clientEncoding;
         }
 
-        public ClientSocket(Socket _handler, Encoding clientEncoding)
+        public ClientSocket(Socket handler, Encoding clientEncoding)
         {
-            handler = _handler;
+            this.handler = handler;
             // The remote end point is cast from the accepted socket, so the address and port
             // reflect the peer, not the local side.
-            IPEndPoint = (IPEndPoint)_handler.RemoteEndPoint;
+            ipEndPoint = (IPEndPoint)handler.RemoteEndPoint;
             executor = new CommandParser(this);
             this.clientEncoding = clientEncoding;
         }
@@ -61,8 +61,8 @@ namespace i4ClientCore
         {
             get
             {
-                if (IPEndPoint != null)
-                    return IPEndPoint.Address;
+                if (ipEndPoint != null)
+                    return ipEndPoint.Address;
                 return null;
             }
         }
@@ -70,8 +70,8 @@ namespace i4ClientCore
         {
             get
             {
-                if (IPEndPoint != null)
-                    return IPEndPoint.Port;
+                if (ipEndPoint != null)
+                    return ipEndPoint.Port;
                 return 0;
             }
         }
@@ -79,8 +79,8 @@ namespace i4ClientCore
         {
             get
             {
-                if (IPEndPoint != null)
-                    return IPEndPoint.Address.ToString();
+                if (ipEndPoint != null)
+                    return ipEndPoint.Address.ToString();
                 return null;
             }
         }
@@ -217,7 +217,7 @@ namespace i4ClientCore
                 Socket handler = (Socket)ar.AsyncState;
                 if ((handler != null) && (handler.Connected))
                 {
-                    int bytesSent = handler.EndSend(ar);
+                    handler.EndSend(ar);
                 }
             }
             catch (Exception) { }
@@ -242,15 +242,15 @@ namespace i4ClientCore
         {
             String content = String.Empty;
             ReceiveStringStateObject state = (ReceiveStringStateObject)ar.AsyncState;
-            ClientSocket handler = state.workSocket;
+            ClientSocket clientSocket = state.workSocket;
 
-            if ((handler != null) && (handler.Connected))
+            if ((clientSocket != null) && (clientSocket.Connected))
             {
 
                 int bytesRead = 0;
                 try
                 {
-                    bytesRead = handler.handler.EndReceive(ar);
+                    bytesRead = clientSocket.handler.EndReceive(ar);
                 }
                 catch (Exception)
                 {
@@ -271,7 +271,7 @@ namespace i4ClientCore
                     content = state.sb.ToString();
                     while (content.IndexOf("\r\n") > -1)
                     {
-                        handler.executor.ExecuteCommand(content.Remove(content.IndexOf("\r\n")));
+                        clientSocket.executor.ExecuteCommand(content.Remove(content.IndexOf("\r\n")));
 
                         // The executed line must be removed before the next receive is posted, or
                         // the same command would be executed again.
@@ -279,14 +279,14 @@ namespace i4ClientCore
                         content = state.sb.ToString();
                     }
                     // Get the rest of the data.
-                    handler.ReceiveString(state);
+                    clientSocket.ReceiveString(state);
                     
                 }
                 else
                 {
                     // Nichts mehr kommt
-                    state.listenerState.Server.ClientSockets.Remove(handler);
-                    handler.Close(100);
+                    state.listenerState.Server.ClientSockets.Remove(clientSocket);
+                    clientSocket.Close(100);
                 }
             }
         }
