@@ -75,7 +75,7 @@ namespace i4ClientCore
 
         #region Constructor
 
-        public FtpClient(string host, int port, string userName, string password, System.TimeSpan timeout)
+        public FtpClient(string host, int port, string userName, string password, TimeSpan timeout)
         {
             var settings = new InstanceSettings();
             // Buffer size is 4 KB, used both for control responses and for data transfer chunks.
@@ -110,7 +110,6 @@ namespace i4ClientCore
         public void DownloadFile(string remoteFilePath, string localFilePath)
         {
             LogIn();
-            var settings = Settings;
             ChangeToBinaryMode();
             var passiveResponse = EnterPassiveMode();
             int port;
@@ -123,7 +122,7 @@ namespace i4ClientCore
             downloadSocket.Connect(host, port);
             var retrResult = SendAndCheck(string.Concat(FtpCommands.Retrieve, remoteFilePath), FtpStatusCode.OpeningData, FtpStatusCode.DataAlreadyOpen);
             ThrowIfFailed(retrResult, "Can't retreive file {0} : {1}", remoteFilePath);
-            var buffer = new byte[settings.BufferSize];
+            var buffer = new byte[Settings.BufferSize];
             bool received = false;
             var localFile = new FileStream(localFilePath, FileMode.Create);
             do
@@ -153,7 +152,6 @@ namespace i4ClientCore
         public void UploadFile(string remoteFilePath, string localFilePath)
         {
             LogIn();
-            var settings = Settings;
             ChangeToBinaryMode();
             var passiveResponse = EnterPassiveMode();
             int port;
@@ -166,7 +164,7 @@ namespace i4ClientCore
             // buffer-sized chunks.
             var storResult = SendAndCheck(string.Concat(FtpCommands.Store, remoteFilePath), FtpStatusCode.OpeningData, FtpStatusCode.DataAlreadyOpen);
             ThrowIfFailed(storResult, "Can't send file {0} : {1}", remoteFilePath);
-            var buffer = new byte[settings.BufferSize];
+            var buffer = new byte[Settings.BufferSize];
             bool sent = false;
             var localFile = new FileStream(localFilePath, FileMode.Open);
             do
@@ -207,20 +205,19 @@ namespace i4ClientCore
         {
             if (_loggedIn)
                 return;
-            var settings = Settings;
             // A control connection left by a failed login is closed before a new one is made.
             Close();
             _unread = string.Empty;
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            _socket.ReceiveTimeout = settings.Timeout;
-            _socket.SendTimeout = settings.Timeout;
-            _socket.Connect(settings.Host, settings.Port);
+            _socket.ReceiveTimeout = Settings.Timeout;
+            _socket.SendTimeout = Settings.Timeout;
+            _socket.Connect(Settings.Host, Settings.Port);
             var firstResponse = ReceiveResponse();
             if (firstResponse.StatusCode != FtpStatusCode.SendUserCommand)
                 Throw("Can't get welcome message : {0}", firstResponse.Message);
-            var userResult = SendAndCheck(FtpCommands.User + settings.UserName, FtpStatusCode.SendPasswordCommand);
+            var userResult = SendAndCheck(FtpCommands.User + Settings.UserName, FtpStatusCode.SendPasswordCommand);
             ThrowIfFailed(userResult, "Error in user name : {0}");
-            var passwordResult = SendAndCheck(FtpCommands.Password + settings.Password, FtpStatusCode.LoggedInProceed);
+            var passwordResult = SendAndCheck(FtpCommands.Password + Settings.Password, FtpStatusCode.LoggedInProceed);
             ThrowIfFailed(passwordResult, "Error in password : {0}");
             _loggedIn = true;
         }
@@ -256,17 +253,15 @@ namespace i4ClientCore
             {
                 LastLine = endWithRightStatusCode ? lastLine : null,
                 Message = result.Message,
-                Failed = !endWithRightStatusCode ? true : false,
+                Failed = !endWithRightStatusCode,
                 StatusCode = endWithRightStatusCode ? result.StatusCode : default(FtpStatusCode)
             };
         }
 
         private ReceiveResponseResult SendCommand(string command)
         {
-            var commandBytes = GetCommandBytes(command);
-            _socket.Send(commandBytes);
-            var result = ReceiveResponse();
-            return result;
+            _socket.Send(GetCommandBytes(command));
+            return ReceiveResponse();
         }
 
         /// <summary>
@@ -277,20 +272,19 @@ namespace i4ClientCore
         /// </summary>
         private ReceiveResponseResult ReceiveResponse()
         {
-            var settings = Settings;
-            byte[] buffer = new byte[settings.BufferSize];
+            byte[] buffer = new byte[Settings.BufferSize];
             string message = _unread;
             int retCode;
             // The multiline option lets ^ match at every line, so a final "226 ..." line ends the
             // loop even after continuation lines.
-            var endOfResponseRegex = "^\\d{3} .*" + settings.RemoteNewLine;
+            var endOfResponseRegex = "^\\d{3} .*" + Settings.RemoteNewLine;
             bool endOfResponse = Regex.IsMatch(message, endOfResponseRegex, RegexOptions.Multiline);
             while (!endOfResponse)
             {
                 retCode = _socket.Receive(buffer);
                 if (retCode > 0)
                 {
-                    message += settings.TransferEncoding.GetString(buffer, 0, retCode);
+                    message += Settings.TransferEncoding.GetString(buffer, 0, retCode);
                     endOfResponse = Regex.IsMatch(message, endOfResponseRegex, RegexOptions.Multiline);
                 }
                 else
@@ -304,7 +298,7 @@ namespace i4ClientCore
             message = message.Substring(0, length);
             var result = new ReceiveResponseResult();
             result.Message = message;
-            var lines = message.Split(new[] { settings.RemoteNewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var lines = message.Split(new[] { Settings.RemoteNewLine }, StringSplitOptions.RemoveEmptyEntries);
             var lastLine = lines[lines.Length - 1];
             result.Lines = lines;
             result.StatusCode = (FtpStatusCode)int.Parse(lastLine.Substring(0, 3));
@@ -341,9 +335,7 @@ namespace i4ClientCore
         /// </summary>
         private byte[] GetCommandBytes(string command)
         {
-            var settings = Settings;
-            var commandBytes = settings.TransferEncoding.GetBytes(command + settings.NewLine);
-            return commandBytes;
+            return Settings.TransferEncoding.GetBytes(command + Settings.NewLine);
         }
 
         private void Throw(string format, params object[] args)
