@@ -1,5 +1,5 @@
 using System;using System.Management;using System.IO;using System.Diagnostics;
-namespace  i4ClientCore{
+namespace i4ClientCore{
 /// <summary>
 /// All members are static and the class is abstract, so it is used without an instance.
 /// </summary>
@@ -28,11 +28,11 @@ public abstract class PrinterSupport
                 saveSettings.Dispose();
             }
         }
-        catch (Exception ex1)
+        catch (Exception ex)
         {
             // Every failure becomes a plain Exception with the original message appended. Callers
             // cannot catch the original type, such as FileNotFoundException.
-            throw new Exception("Error saving printer settings to file " + settingName + ".psf\n\n" + ex1.Message);
+            throw new Exception("Error saving printer settings to file " + settingName + ".psf\n\n" + ex.Message);
         }
     }
     /// <summary>
@@ -59,9 +59,9 @@ public abstract class PrinterSupport
                 saveSettings.Dispose();
             }
         }
-        catch (Exception ex1)
+        catch (Exception ex)
         {
-            throw new Exception("Error saving printer settings to file " + settingName + ".psf\n\n" + ex1.Message);
+            throw new Exception("Error saving printer settings to file " + settingName + ".psf\n\n" + ex.Message);
         }
     }
     /// <summary>
@@ -92,7 +92,7 @@ public abstract class PrinterSupport
                         // Reading ExitCode of a process that has not exited throws
                         // InvalidOperationException. The empty catch swallows it, so a timeout is
                         // not reported.
-                        int ex = restoreSettings.ExitCode;
+                        int exitCode = restoreSettings.ExitCode;
                     }
                     catch
                     {
@@ -107,9 +107,9 @@ public abstract class PrinterSupport
                 }
             }
         }
-        catch (Exception ex1)
+        catch (Exception ex)
         {
-            throw new Exception("Error restoring printer settings from file " + settingName + ".psf: " + ex1.Message);
+            throw new Exception("Error restoring printer settings from file " + settingName + ".psf: " + ex.Message);
         }
     }
     /// <summary>
@@ -144,9 +144,9 @@ public abstract class PrinterSupport
                 }
             }
         }
-        catch (Exception ex1)
+        catch (Exception ex)
         {
-            throw new Exception("Error restoring printer settings from file " + settingName + ".psf\n\n" + ex1.Message);
+            throw new Exception("Error restoring printer settings from file " + settingName + ".psf\n\n" + ex.Message);
         }
     }
     /// <summary>
@@ -169,9 +169,9 @@ public abstract class PrinterSupport
                 throw new FileNotFoundException("File not found.");
             }
         }
-        catch (Exception ex1)
+        catch (Exception ex)
         {
-            throw new Exception("Error deleting file " + settingName + ".psf\n\n" + ex1.Message);
+            throw new Exception("Error deleting file " + settingName + ".psf\n\n" + ex.Message);
         }
     }
     /// <summary>
@@ -196,9 +196,9 @@ public abstract class PrinterSupport
                 throw new FileNotFoundException("File not found.");
             }
         }
-        catch (Exception ex1)
+        catch (Exception ex)
         {
-            throw new Exception("Error deleting file " + settingName + ".psf\n\n" + ex1.Message);
+            throw new Exception("Error deleting file " + settingName + ".psf\n\n" + ex.Message);
         }
     }
 
@@ -218,8 +218,8 @@ public abstract class PrinterSupport
         searchScope.Connect();
 
         ObjectQuery searchQuery = new ObjectQuery(query);
-        ManagementObjectSearcher searchProcedure = new ManagementObjectSearcher(searchQuery);
-        ManagementObjectCollection queryCollection = searchProcedure.Get();
+        ManagementObjectSearcher searcher = new ManagementObjectSearcher(searchQuery);
+        ManagementObjectCollection queryCollection = searcher.Get();
 
         foreach (ManagementObject result in queryCollection)
         {
@@ -227,8 +227,7 @@ public abstract class PrinterSupport
             {
                 // The name is trimmed because callers put it straight into quoted printui command
                 // lines.
-                string defaultPrinter = result["Name"].ToString().Trim();
-                return defaultPrinter;
+                return result["Name"].ToString().Trim();
             }
         }
         // Null means no printer is marked default. The save and restore methods then do nothing,
