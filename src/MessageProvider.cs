@@ -84,11 +84,11 @@ public class MessageProvider
             MessageAddedDelegate del = MessageAdded;
             if (del != null)
             {
-                MessageItem i = new MessageItem();
-                i.Caption = item.Caption;
-                i.Message = item.Message;
-                i.MessageIcon = item.MessageIcon;
-                del(i);
+                MessageItem copy = new MessageItem();
+                copy.Caption = item.Caption;
+                copy.Message = item.Message;
+                copy.MessageIcon = item.MessageIcon;
+                del(copy);
             }
         }
     }
@@ -101,11 +101,11 @@ public class MessageProvider
         {
             foreach (MessageItem item in _messageItems)
             {
-                MessageItem i = new MessageItem();
-                i.Caption = item.Caption;
-                i.Message = item.Message;
-                i.MessageIcon = item.MessageIcon;
-                retList.Add(i);
+                MessageItem copy = new MessageItem();
+                copy.Caption = item.Caption;
+                copy.Message = item.Message;
+                copy.MessageIcon = item.MessageIcon;
+                retList.Add(copy);
             }
             return retList;
         }
@@ -140,11 +140,11 @@ public class MessageProvider
         }
         else
         {
-            MessageItem message1 = new MessageItem();
-            message1.Caption = caption;
-            message1.Message = message;
-            message1.MessageIcon = messageIcon;
-            AddMessageItem(message1);
+            MessageItem item = new MessageItem();
+            item.Caption = caption;
+            item.Message = message;
+            item.MessageIcon = messageIcon;
+            AddMessageItem(item);
         }
     }
 
@@ -180,10 +180,9 @@ public class MessageProvider
 
 
     /// <summary>
-    /// Cosntructor.
+    /// Constructor.
     /// </summary>
     public MessageProvider()
-        : base()
     {
     }
     }
