@@ -38,11 +38,11 @@ namespace i4ClientCore
 
         public static void SerializeUsers(string fileName, List<User> users)
         {
-            FileStream fsin = null;
+            FileStream fsout = null;
             try
             {
-                fsin = new FileStream(fileName, FileMode.Create);
-                new XmlSerializer(typeof(List<User>)).Serialize(fsin, users);
+                fsout = new FileStream(fileName, FileMode.Create);
+                new XmlSerializer(typeof(List<User>)).Serialize(fsout, users);
             }
             catch (Exception ex)
             {
@@ -50,8 +50,8 @@ namespace i4ClientCore
             }
             finally
             {
-                if (fsin != null)
-                    fsin.Close();
+                if (fsout != null)
+                    fsout.Close();
             }
         }
     }
