@@ -16,7 +16,7 @@ public struct CommandStruct
   {
       if(parsedCommand != null)
      {
-         if(parsedCommand.GetLength(0) >= 1)
+         if(parsedCommand.Length >= 1)
          {
               if(!String.IsNullOrEmpty(parsedCommand[0]))
               {
@@ -32,7 +32,7 @@ public struct CommandStruct
                    {
                         WaitForExecution = false;
                    }
-                   ArgumentsCount = parsedCommand.GetLength(0) - 1;
+                   ArgumentsCount = parsedCommand.Length - 1;
                    if(ArgumentsCount > 0)
                    {
                         Arguments = new string[ArgumentsCount];

@@ -193,7 +193,7 @@ public class ServerReporter
             private string _response = string.Empty;
 
             ///<summary>
-            ///Indicates true if there is any response from the server. Otherwice - false.
+            ///Indicates true if there is any response from the server. Otherwise - false.
             ///</summary>
             public bool Result { get { return _result; } }
             ///<summary>
@@ -203,7 +203,7 @@ public class ServerReporter
             /// <summary>
             /// Constructor.
             /// </summary>
-            /// <param name="result">Indicates true if there is any response from the server. Otherwice - false.</param>
+            /// <param name="result">Indicates true if there is any response from the server. Otherwise - false.</param>
             /// <param name="response">Response from the server</param>
             public ReportingDoneEventArgs(bool result, string response)
             {

@@ -36,7 +36,7 @@ namespace i4ClientCore
 
         #endregion
 
-        #region internal	Windows Form Designer generated code
+        #region Windows Form Designer generated code
 
         /// <summary>
         /// Required method for Designer support - do not modify
