@@ -201,7 +201,7 @@ namespace i4ClientCore
             {
                 byte[] byteData = clientEncoding.GetBytes(data);
 
-                handler.BeginSend(byteData, 0, byteData.Length, 0,
+                handler.BeginSend(byteData, 0, byteData.Length, SocketFlags.None,
                     new AsyncCallback(SendStringCallback), handler);
             }
         }
@@ -229,7 +229,7 @@ namespace i4ClientCore
             {
                 if (state.workSocket == null)
                     state.workSocket = this;
-                handler.BeginReceive(state.buffer, 0, ReceiveStringStateObject.BufferSize, 0,
+                handler.BeginReceive(state.buffer, 0, ReceiveStringStateObject.BufferSize, SocketFlags.None,
                     new AsyncCallback(ReceiveStringCallback), state);
             }     
         }
