@@ -269,14 +269,16 @@ namespace i4ClientCore
 
                     // Check for end-of-line
                     content = state.sb.ToString();
-                    while (content.IndexOf("\r\n") > -1)
+                    int endOfLine = content.IndexOf("\r\n");
+                    while (endOfLine > -1)
                     {
-                        clientSocket.executor.ExecuteCommand(content.Remove(content.IndexOf("\r\n")));
+                        clientSocket.executor.ExecuteCommand(content.Remove(endOfLine));
 
                         // The executed line must be removed before the next receive is posted, or
                         // the same command would be executed again.
-                        state.sb.Remove(0, content.IndexOf("\r\n") + 2);
+                        state.sb.Remove(0, endOfLine + 2);
                         content = state.sb.ToString();
+                        endOfLine = content.IndexOf("\r\n");
                     }
                     // Get the rest of the data.
                     clientSocket.ReceiveString(state);
